@@ -17,7 +17,7 @@ public class UpdateView
 	private UILabel percentLabel;
 	private UILabel size;
     private float totalSize;
-    private int dowlodSize = 0;
+    private int downloadSize = 0;
     UISlider slider;
     UILabel _versionInfo = null;
     public string VersionStr { get; set; }
@@ -132,10 +132,10 @@ public class UpdateView
         slider.gameObject.SetActive(true);
         totalSize = bytes;
         labelLoading.gameObject.SetActive(true);
-        labelLoading.text = string.Format("{0}{1}/{2}", LanguageManager.GetWord("UpdateView.DownloadSize"), this.getBytesDes(dowlodSize), getBytesDes(bytes));
+        labelLoading.text = string.Format("{0}{1}/{2}", LanguageManager.GetWord("UpdateView.DownloadSize"), this.getBytesDes(downloadSize), getBytesDes(bytes));
         sizeLabel.gameObject.SetActive(false);
         // The label stays hidden here but its text is kept current.
-        sizeLabel.text = LanguageManager.GetWord("UpdateView.DownloadSize") + getBytesDes(dowlodSize);
+        sizeLabel.text = LanguageManager.GetWord("UpdateView.DownloadSize") + getBytesDes(downloadSize);
         percentLabel.gameObject.SetActive(true);
         percentLabel.text = "0.00%";
     }
@@ -150,7 +150,7 @@ public class UpdateView
     {
         if (obj != null && curWWW != null)
         {
-            int size = dowlodSize;
+            int size = downloadSize;
             size += (int)(curWWW.progress * curBytes);
             // Needs setSize to have run first with a nonzero total, since totalSize starts at 0.
             float percent = size / totalSize;
@@ -212,7 +212,7 @@ public class UpdateView
     /// </summary>
     public void SetDownLoading(WWW www, int bytes)
     {
-        dowlodSize += curBytes;
+        downloadSize += curBytes;
         curWWW = www;
         curBytes = bytes;
         UpdateDownLoadSize();
