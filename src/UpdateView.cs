@@ -15,7 +15,7 @@ public class UpdateView
     public UILabel labelLoading;
 	public UILabel sizeLabel;
 	private UILabel percentLabel;
-	private UILabel size;
+	private UILabel assetSizeLabel;
     private float totalSize;
     private int downloadSize = 0;
     UISlider slider;
@@ -72,8 +72,8 @@ public class UpdateView
 		_versionInfo.gameObject.SetActive(false);
 
 
-        size = obj.transform.Find("center/offset/Bottom/LoadingInfo/asset_size").gameObject.GetComponent<UILabel>();
-        size.gameObject.SetActive(false);
+        assetSizeLabel = obj.transform.Find("center/offset/Bottom/LoadingInfo/asset_size").gameObject.GetComponent<UILabel>();
+        assetSizeLabel.gameObject.SetActive(false);
 
         _bottomGameObject = obj.transform.Find("center/offset/Bottom").gameObject;
         SetLayer(_bottomGameObject, LayerMask.NameToLayer("TopUI"));
@@ -105,7 +105,7 @@ public class UpdateView
             obj = null;
             labelLoading = null;
             slider = null;
-            size = null;
+            assetSizeLabel = null;
 			_versionInfo = null;
             instance = null;
         }
@@ -126,8 +126,8 @@ public class UpdateView
 
     public void setSize(int bytes)
     {
-        size.text = LanguageManager.GetWord("UpdateView.DataSize") + getBytesDes(bytes);
-        NGUITools.SetActive(size, true);
+        assetSizeLabel.text = LanguageManager.GetWord("UpdateView.DataSize") + getBytesDes(bytes);
+        NGUITools.SetActive(assetSizeLabel, true);
         slider.value = 0;
         slider.gameObject.SetActive(true);
         totalSize = bytes;
