@@ -50,7 +50,7 @@ public class UpdateView
     /// </summary>
     public void openView(GameObject view)
     {
-        obj = (UnityEngine.Object.Instantiate(view)) as GameObject;
+        obj = UnityEngine.Object.Instantiate(view) as GameObject;
         obj.SetActive(false);
 
         slider = obj.transform.Find("center/offset/Bottom/loading/slider").gameObject.GetComponent<UISlider>();
@@ -132,7 +132,7 @@ public class UpdateView
         slider.gameObject.SetActive(true);
         totalSize = bytes;
         labelLoading.gameObject.SetActive(true);
-        labelLoading.text = string.Format("{0}{1}/{2}", LanguageManager.GetWord("UpdateView.DownloadSize"), this.getBytesDes(downloadSize), getBytesDes(bytes));
+        labelLoading.text = string.Format("{0}{1}/{2}", LanguageManager.GetWord("UpdateView.DownloadSize"), getBytesDes(downloadSize), getBytesDes(bytes));
         sizeLabel.gameObject.SetActive(false);
         // The label stays hidden here but its text is kept current.
         sizeLabel.text = LanguageManager.GetWord("UpdateView.DownloadSize") + getBytesDes(downloadSize);
@@ -168,7 +168,7 @@ public class UpdateView
     public void SetInitDownLoad(int downloadedSize, int totalDownloadSize)
     {
         // Rounds to a whole percent, unlike the two-decimal truncation in UpdateDownLoadSize.
-        float percent = Mathf.Round(((float)downloadedSize / (float)totalDownloadSize) * 100);
+        float percent = Mathf.Round(((float)downloadedSize / totalDownloadSize) * 100);
         percentLabel.text = percent + "%";
         slider.value = percent / 100;
 
@@ -180,7 +180,7 @@ public class UpdateView
         // A zero total is skipped to avoid dividing by it, but UpdateInfo is still applied.
         if (threadDownload.totalSize > 0)
         {
-            float percent = Mathf.Round(((float)threadDownload.downloadSize / (float)threadDownload.totalSize) * 100);
+            float percent = Mathf.Round(((float)threadDownload.downloadSize / threadDownload.totalSize) * 100);
             percentLabel.text = percent + "%";
             slider.value = percent / 100;
 
@@ -219,20 +219,19 @@ public class UpdateView
     }
     private string getBytesDes(int bytes)
     {
-        string str = string.Empty;
         if (bytes < 1024)
         {
-            return str + bytes + "B";
+            return bytes + "B";
         }
         else if (bytes / 1024 < 1024)
         {
-            return str + bytes / 1024 + "KB";
+            return bytes / 1024 + "KB";
         }
         else
         {
-            float des = bytes / 1024f / 1024f;
+            float megabytes = bytes / 1024f / 1024f;
             // Megabytes are also truncated to two decimals, so 1,600,000 bytes is shown as 1.52MB.
-            return str + (int)(des * 100) / 100f + "MB";
+            return (int)(megabytes * 100) / 100f + "MB";
         }
 
     }
